@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Serilog;
+
+namespace TortaTor.BusinessLogic.Code
+{
+    /// <summary>
+    /// A key whose first load failed is never stored, so the next call tries the server again.
+    /// </summary>
+    internal class Cache
+    {
+        private readonly Dictionary<string, object> _dictionary;
+        private readonly object _lock = new object();
+
+        public Cache()
+        {
+            _dictionary = new Dictionary<string, object>();
+        }
+
+        public Task<T> GetAndCacheNew<T>(Func<Task<T>> call, string key) where T : class
+        {
+            // The dictionary is read outside the lock while background refreshes write to it
+            // inside the lock.
+            if (_dictionary.TryGetValue(key, out var cached))
+            {
+                Log.Debug("Cache hit for {key}", key);
+                
+                // Stale-while-revalidate: the refresh runs fire-and-forget, and its failures are
+                // only logged, leaving the old value in place.
+                Task.Run(async () =>
+                         {
+                             try
+                             {
+                                 await CacheCall(async () => await call().ConfigureAwait(false), key).ConfigureAwait(false);
+                             }
+                             catch (Exception e)
+                             {
+                                 Log.Error(e, "Saving {key} to cache failed", key);
+                             }
+                         });
+
+                // A stored value of another type comes back as null here.
+                return Task.FromResult(cached as T);
+            }
+
+            return CacheCall(async () => await call().ConfigureAwait(false), key);
+        }
+
+        private async Task<T> CacheCall<T>(Func<Task<T>> call, string key)
+        {
+            T res;
+
+            try
+            {
+                res = await call().ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                Log.Error(e, "Saving {key} to cache failed", key);
+                throw;
+            }
+
+            lock (_lock)
+            {
+                Log.Debug("Caching {key} done", key);
+                _dictionary[key] = res;
+            }
+
+            return res;
+        }
+
+        /// <summary>
+        /// Clears without taking the lock, and a refresh that is still running can repopulate the
+        /// cache afterwards.
+        /// </summary>
+        public void Clear() => _dictionary.Clear();
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace TortaTor.BusinessLogic.Code
+{
+    public class CustomCardTypeConverter : JsonConverter
+    {
+        /// <summary>
+        /// Only applies to string properties that are marked with this attribute.
+        /// </summary>
+        public override bool CanConvert(Type objectType) => objectType == typeof(string);
+
+        /// <summary>
+        /// A null JSON value throws here.
+        /// </summary>
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            return reader.Value.ToString()
+                         .Replace('_', ' ');
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
