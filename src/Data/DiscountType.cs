@@ -1,0 +1,9 @@
+namespace TortaTor.BusinessLogic.Data
+{
+    public enum DiscountType
+    {
+        PERCENTAGE,
+        AMOUNT,
+        OTHER
+    }
+}

@@ -1,0 +1,9 @@
+namespace TortaTor.BusinessLogic.Data
+{
+    public enum EligibilityErrorType
+    {
+        CARD_TYPE,
+        DAY,
+        OTHER
+    }
+}

@@ -1,0 +1,11 @@
+namespace TortaTor.BusinessLogic.Data
+{
+    public enum UsageLimitType
+    {
+        NONE,
+        DAY,
+        WEEK,
+        MONTH,
+        YEAR
+    }
+}

@@ -1,0 +1,8 @@
+namespace TortaTor.BusinessLogic.Data
+{
+    public enum VerificationResult
+    {
+        ALLOWED,
+        DENIED
+    }
+}
