@@ -40,8 +40,13 @@ public class DataServiceTests
         await using var server = StartServer();
         var url = server.Urls.First();
 
-        Assert.True((await new DataService(new Settings(url)).Login("user", "secret", default)).Success);
-        Assert.Equal("LoginFailed", (await new DataService(new Settings(url)).Login("user", "wrong", default)).Error);
+        var dataService = new DataService(new Settings(url));
+        Assert.True((await dataService.Login("user", "secret", default)).Success);
+        Assert.Equal("LoginFailed", (await dataService.Login("user", "wrong", default)).Error);
+        Assert.NotNull(await dataService.GetPartnerInfoWithDiscounts(default));
+        var accented = new DataService(new Settings(url));
+        Assert.True((await accented.Login("Šárka", "heslo€", default)).Success);
+        Assert.NotNull(await accented.GetPartnerInfoWithDiscounts(default));
         Assert.Equal("NoInternetConnection", (await new DataService(new Settings("http://127.0.0.1:1")).Login("user", "secret", default)).Error);
     }
 
@@ -134,6 +139,7 @@ public class DataServiceTests
     {
         Assert.Null(JsonConvert.DeserializeObject<Verification>("{\"reason\": null}").Reason);
         Assert.Equal(DenialReason.OTHER, JsonConvert.DeserializeObject<Verification>("{\"reason\": \"STOLEN\"}").Reason);
+        Assert.Null(JsonConvert.DeserializeObject<Verification>("{\"cardType\": null}").CardType);
         var restriction = JsonConvert.DeserializeObject<Restriction>("{\"days\": null, \"timeFrom\": null}");
         Assert.Empty(restriction.Days);
         Assert.Null(restriction.TimeFrom);

@@ -12,11 +12,11 @@ namespace TortaTor.BusinessLogic.Code
         public override bool CanConvert(Type objectType) => objectType == typeof(string);
 
         /// <summary>
-        /// A null JSON value throws here.
+        /// A null JSON value stays null.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return reader.Value.ToString()
+            return reader.Value?.ToString()
                          .Replace('_', ' ');
         }
 

@@ -62,7 +62,7 @@ namespace TortaTor.BusinessLogic.Services
             var httpClient = CreateHttpClient();
 
             var request = new HttpRequestMessage(HttpMethod.Get, "/api/partner");
-            var authenticationBytes = Encoding.ASCII.GetBytes($"{username}:{password}");
+            var authenticationBytes = Encoding.UTF8.GetBytes($"{username}:{password}");
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(authenticationBytes));
 
             try
@@ -77,10 +77,13 @@ namespace TortaTor.BusinessLogic.Services
                     token.ThrowIfCancellationRequested();
                 }
 
-                // Credentials are saved and the cache cleared even when the status is a failure,
-                // so later calls use these credentials either way.
-                _applicationSettingsService.SaveCredentials(new Credential(username, password));
-                _cache.Clear();
+                // Credentials are saved and the cache cleared only on a success status, so a failed
+                // login keeps the credentials that worked before.
+                if (httpResponse.IsSuccessStatusCode)
+                {
+                    _applicationSettingsService.SaveCredentials(new Credential(username, password));
+                    _cache.Clear();
+                }
 
                 return httpResponse.IsSuccessStatusCode
                            ? Result<bool>.OK(true)
@@ -246,7 +249,7 @@ namespace TortaTor.BusinessLogic.Services
             }
 
             var httpClient = CreateHttpClient();
-            var authenticationBytes = Encoding.ASCII.GetBytes($"{credential.Username}:{credential.Password}");
+            var authenticationBytes = Encoding.UTF8.GetBytes($"{credential.Username}:{credential.Password}");
 
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(authenticationBytes));
 

@@ -45,7 +45,7 @@ public static class PartnerApiServer
         app.Use(async (context, next) =>
         {
             var header = context.Request.Headers.Authorization.ToString();
-            var pair = header.StartsWith("Basic ") ? Encoding.ASCII.GetString(Convert.FromBase64String(header[6..])) : null;
+            var pair = header.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(header[6..])) : null;
             if (data["users"].AsArray().Any(u => $"{u["username"]}:{u["password"]}" == pair))
             {
                 await next();
