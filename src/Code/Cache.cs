@@ -20,9 +20,15 @@ namespace TortaTor.BusinessLogic.Code
 
         public Task<T> GetAndCacheNew<T>(Func<Task<T>> call, string key) where T : class
         {
-            // The dictionary is read outside the lock while background refreshes write to it
-            // inside the lock.
-            if (_dictionary.TryGetValue(key, out var cached))
+            // The dictionary is read under the same lock that background refreshes write under.
+            object cached;
+            bool hit;
+            lock (_lock)
+            {
+                hit = _dictionary.TryGetValue(key, out cached);
+            }
+
+            if (hit)
             {
                 Log.Debug("Cache hit for {key}", key);
                 
@@ -71,9 +77,15 @@ namespace TortaTor.BusinessLogic.Code
         }
 
         /// <summary>
-        /// Clears without taking the lock, and a refresh that is still running can repopulate the
-        /// cache afterwards.
+        /// Clears under the lock; a refresh that is still running can repopulate the cache
+        /// afterwards.
         /// </summary>
-        public void Clear() => _dictionary.Clear();
+        public void Clear()
+        {
+            lock (_lock)
+            {
+                _dictionary.Clear();
+            }
+        }
     }
 }
