@@ -17,17 +17,17 @@ namespace TortaTor.BusinessLogic.Code
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var jToken = serializer.Deserialize(reader, typeof(List<string>));
-            if (jToken == null)
+            var dayNames = serializer.Deserialize(reader, typeof(List<string>));
+            if (dayNames == null)
             {
                 return new List<DayOfWeek>();
             }
 
             List<DayOfWeek> list = new List<DayOfWeek>();
-            foreach (var VARIABLE in (List<string>) jToken)
+            foreach (var dayName in (List<string>) dayNames)
             {
                 // Lowercasing makes "Monday" and "MONDAY" both map; names not listed add nothing.
-                switch (VARIABLE.ToLower())
+                switch (dayName.ToLower())
                 {
                     case "monday":
                         list.Add(DayOfWeek.Monday);
