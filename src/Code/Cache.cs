@@ -38,7 +38,7 @@ namespace TortaTor.BusinessLogic.Code
                          {
                              try
                              {
-                                 await CacheCall(async () => await call().ConfigureAwait(false), key).ConfigureAwait(false);
+                                 await CacheCall(call, key).ConfigureAwait(false);
                              }
                              catch (Exception e)
                              {
@@ -50,7 +50,7 @@ namespace TortaTor.BusinessLogic.Code
                 return Task.FromResult(cached as T);
             }
 
-            return CacheCall(async () => await call().ConfigureAwait(false), key);
+            return CacheCall(call, key);
         }
 
         private async Task<T> CacheCall<T>(Func<Task<T>> call, string key)

@@ -73,9 +73,8 @@ namespace TortaTor.BusinessLogic.Services.Abstract
                                                .ConfigureAwait(false);
 
             // The body is always read, because on failure it carries the error details.
-            var res = httpResponse.Content;
-            var responseString = await res.ReadAsStringAsync()
-                                          .ConfigureAwait(false);
+            var responseString = await httpResponse.Content.ReadAsStringAsync()
+                                                   .ConfigureAwait(false);
 
             if (token != CancellationToken.None && token.IsCancellationRequested)
             {
