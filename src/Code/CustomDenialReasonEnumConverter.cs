@@ -1,7 +1,6 @@
 using System;
 using TortaTor.BusinessLogic.Data;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Serilog;
 
 namespace TortaTor.BusinessLogic.Code

@@ -11,9 +11,5 @@ namespace TortaTor.BusinessLogic.Services.Responses
     {
         public string Message { get; set; }
         public List<Error> Errors { get; set; }
-
-        public ErrorResponse()
-        {
-        }
     }
 }
